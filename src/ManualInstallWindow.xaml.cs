@@ -243,7 +243,7 @@ namespace zenlavio
                                         // parse as one throws here, inside the held locks. If the
                                         // catalogue is strictly newer, for example 1.2.0 against
                                         // 1.1.5, the button is highlighted.
-                                        if (SemVersion.Compare(SemVersion.Parse(appItem.ActiveVersion.VersionCode), SemVersion.Parse(theApp.VersionCode)) > 0)
+                                        if (SemVersion.CompareSortOrder(SemVersion.Parse(appItem.ActiveVersion.VersionCode, SemVersionStyles.OptionalMinorPatch), SemVersion.Parse(theApp.VersionCode, SemVersionStyles.OptionalMinorPatch)) > 0)
                                         {
                                             theApp.ButtonBackgroundColor = CColors.ButtonHighlightBackground;
                                         }
@@ -256,7 +256,7 @@ namespace zenlavio
                                         // item's state agrees with the button colour. A newer
                                         // catalogue version means an update is available; an equal
                                         // or older one counts as installed.
-                                        if (SemVersion.Compare(SemVersion.Parse(appItem.ActiveVersion.VersionCode), SemVersion.Parse(theApp.VersionCode)) > 0)
+                                        if (SemVersion.CompareSortOrder(SemVersion.Parse(appItem.ActiveVersion.VersionCode, SemVersionStyles.OptionalMinorPatch), SemVersion.Parse(theApp.VersionCode, SemVersionStyles.OptionalMinorPatch)) > 0)
                                         {
                                             appItem.InstallState = Globals.ITEM_INSTALL_STATE_HASUPDATE;
                                         }

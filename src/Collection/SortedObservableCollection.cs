@@ -97,7 +97,7 @@ namespace zenlavio.Collection
 
                 Items.Clear();
 
-                list.Sort((a, b) => SemVersion.Compare(SemVersion.Parse(b as string), SemVersion.Parse(a as string)));
+                list.Sort((a, b) => SemVersion.CompareSortOrder(SemVersion.Parse(b as string, SemVersionStyles.OptionalMinorPatch), SemVersion.Parse(a as string, SemVersionStyles.OptionalMinorPatch)));
 
                 foreach (T instance in list)
                 {

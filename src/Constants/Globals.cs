@@ -70,7 +70,7 @@ namespace zenlavio.Constants
         public static string COMMAND_EXECUTABLE = "cmd.exe";
 
         // API SERVER URI.
-        public static string API_SERVER_URI = "https://api.appvault.example";
+        public static string API_SERVER_URI = Properties.Settings.Default.API_SERVER_URI;
 
         // APPS RELATED URI.
         public static string APPS_URI_RELATIVE_PATH = "apps"; 
@@ -455,7 +455,7 @@ namespace zenlavio.Constants
 
 
         // USER SERVER URI.
-        public static string USER_SERVER_URI = "https://user.appvault.example";
+        public static string USER_SERVER_URI = Properties.Settings.Default.USER_SERVER_URI;
 
         // AUTHENTICATION RELATED URI.
         public static string AUTHENTICATION_URI_RELATIVE_PATH = "/api/auth/email"; 
@@ -598,7 +598,7 @@ namespace zenlavio.Constants
 
 
         // CDN and referer.
-        public static string CDN_DOMAIN_URI = "https://bx.mirrorhost.example"; 
+        public static string CDN_DOMAIN_URI = Properties.Settings.Default.CDN_DOMAIN_URI;
 
         public static string WEB_REQUEST_REFERER_HEADER = "referer";
 
@@ -644,7 +644,7 @@ namespace zenlavio.Constants
 
 
         // The real-time server.
-        public static string REAL_TIME_SERVER_URI = "wss://rt.appvault.example";
+        public static string REAL_TIME_SERVER_URI = Properties.Settings.Default.REAL_TIME_SERVER_URI;
 
         public static string PAY_NAMESPACE_RELATIVE_PATH = "/pay";
 

@@ -28,7 +28,7 @@ namespace zenlavio.Controller
             if (result != null)
             {
                 Model.Update latestVersion = JsonConvert.DeserializeObject<Model.Update>(result);
-                if (latestVersion != null && SemVersion.Compare(SemVersion.Parse(latestVersion.VersionCode), SemVersion.Parse(version)) > 0)
+                if (latestVersion != null && SemVersion.CompareSortOrder(SemVersion.Parse(latestVersion.VersionCode), SemVersion.Parse(version)) > 0)
                 {
                     try
                     {

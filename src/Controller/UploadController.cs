@@ -1,7 +1,6 @@
 using COSXML.Callback;
 using COSXML.Transfer;
 using MahApps.Metro.Controls;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Newtonsoft.Json;
 using zenlavio.Constants;
 using zenlavio.Cos;

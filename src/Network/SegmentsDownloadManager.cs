@@ -459,7 +459,7 @@ namespace zenlavio.Network
         {
             using (LockDownloadManager(false))
             {
-                if (downloader.State != DownloaderState.Ready
+                if (downloader.State != DownloaderState.Prepared
                     || downloader.State != DownloaderState.Ended
                     || downloader.State != DownloaderState.Paused)
                 {
@@ -491,7 +491,7 @@ namespace zenlavio.Network
         {
             using (LockDownloadManager(false))
             {
-                if (downloader.State != DownloaderState.Ready
+                if (downloader.State != DownloaderState.Prepared
                     || downloader.State != DownloaderState.Ended
                     || downloader.State != DownloaderState.Paused)
                 {
@@ -710,7 +710,7 @@ namespace zenlavio.Network
                 }
                 else
                 {
-                    calculatedSegments.Add(new CalculatedSegment(currentStartPos, currentStartPos + (int)segSize));
+                    calculatedSegments.Add(new CalculatedSegment(currentStartPos, currentStartPos + segSize));
                 }
 
                 // Each segment starts where the previous one ended.

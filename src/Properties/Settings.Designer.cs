@@ -22,6 +22,42 @@ namespace zenlavio.Properties {
             }
         }
         
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.appvault.example")]
+        public string API_SERVER_URI {
+            get {
+                return ((string)(this["API_SERVER_URI"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://user.appvault.example")]
+        public string USER_SERVER_URI {
+            get {
+                return ((string)(this["USER_SERVER_URI"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://bx.mirrorhost.example")]
+        public string CDN_DOMAIN_URI {
+            get {
+                return ((string)(this["CDN_DOMAIN_URI"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("wss://rt.appvault.example")]
+        public string REAL_TIME_SERVER_URI {
+            get {
+                return ((string)(this["REAL_TIME_SERVER_URI"]));
+            }
+        }
+        
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("C:\\Users")]

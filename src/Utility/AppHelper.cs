@@ -79,6 +79,7 @@ namespace zenlavio.Utility {
 
         public static LocalAppDataStructure GetLocalAppData(AppItem item) {
             LocalAppDataStructure result = new LocalAppDataStructure {
+                _id = item.Id,
                 packageId = item.PackageId,
                 name = item.Name,
                 chineseName = item.ChineseName,
@@ -103,6 +104,7 @@ namespace zenlavio.Utility {
                     compatibility = item.Versions[i].Compatibility,
                     apkSize = item.Versions[i].ApkSize,
                     apkUri = item.Versions[i].ApkUri,
+                    updateDate = item.Versions[i].UpdateDate,
                     isActive = item.Versions[i].IsActive
                 };
 

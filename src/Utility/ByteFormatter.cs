@@ -11,8 +11,8 @@ namespace zenlavio.Utility {
 
         const string BFormatPattern = "{0} b";
         const string KBFormatPattern = "{0:0} KB";
-        const string MBFormatPattern = "{0:0,###} MB";
-        const string GBFormatPattern = "{0:0,###,###} GB";
+        const string MBFormatPattern = "{0:#,##0} MB";
+        const string GBFormatPattern = "{0:#,##0} GB";
 
         public static string ToString(long size) {
             if (size < KB) {
