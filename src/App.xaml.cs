@@ -16,14 +16,14 @@ namespace zenlavio
         }
 
         /// <summary>
-        /// Checks once for a newer release, which starts the updater and ends this program, then
-        /// shows the main window.
+        /// Shows the main window, then checks once for a newer release, which starts the updater
+        /// and ends this program.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            UpdateController.GetInstance().Update(Assembly.GetExecutingAssembly().GetName().Version.ToString(3));
             new MainWindow().Show();
+            UpdateController.GetInstance().Update(Assembly.GetExecutingAssembly().GetName().Version.ToString(3));
         }
     }
 }

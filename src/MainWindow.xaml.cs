@@ -359,7 +359,7 @@ namespace zenlavio
                 new VSMessageBox(this, "登录", userController.Message ?? "无法连接服务器！", false).ShowDialog();
                 return;
             }
-            if (!userController.Login(userController.User.Email, bool.TrueString.ToLower(), Environment.MachineName))
+            if (!userController.Login(userController.User.Email, "true", Environment.MachineName))
             {
                 userController.ClearAccount();
                 new VSMessageBox(this, "登录", "登录失败！", false).ShowDialog();
@@ -384,7 +384,7 @@ namespace zenlavio
                 publishWindow.Close();
             userController.StopKeepRunningTimer();
             userController.StopRunning();
-            userController.Logout(userController.User.Email, bool.FalseString.ToLower());
+            userController.Logout(userController.User.Email, "false");
             userController.ClearAccount();
         }
 

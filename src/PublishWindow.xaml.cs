@@ -39,7 +39,7 @@ namespace zenlavio
             get { return UserController.GetInstance().User?.Id; }
         }
 
-        private void Show(string title, string message)
+        private void ShowMessage(string title, string message)
         {
             new VSMessageBox(this, title, message, false).ShowDialog();
         }
@@ -86,6 +86,7 @@ namespace zenlavio
         private void SetApp(AppItem item)
         {
             appItem = item;
+            item.VersionNames.SortDescending();
             panelApp.DataContext = item;
             textBlockAppLogo.Visibility = textBlockAppIcon.Visibility = Visibility.Hidden;
             comboBoxVersions.SelectedIndex = 0;
@@ -108,7 +109,7 @@ namespace zenlavio
         private void ButtonSaveDraft_Click(object sender, RoutedEventArgs e)
         {
             if (SaveDraft(appItem))
-                Show("保存草稿", "已保存草稿！");
+                ShowMessage("保存草稿", "已保存草稿！");
         }
 
         /// <summary>
@@ -118,7 +119,7 @@ namespace zenlavio
         {
             if (string.IsNullOrWhiteSpace(item.PackageId))
             {
-                Show("保存草稿", "请先填写包名或添加APK！");
+                ShowMessage("保存草稿", "请先填写包名或添加APK！");
                 return false;
             }
             File.WriteAllText(GetDraftPath(item.PackageId), JsonConvert.SerializeObject(AppHelper.GetLocalAppData(item)));
@@ -166,17 +167,17 @@ namespace zenlavio
             AppItem item = appItem;
             if (packageId == null || versionCode == null || versionName == null)
             {
-                Show("错误", "无法读取APK的包名和版本！");
+                ShowMessage("错误", "无法读取APK的包名和版本！");
                 return;
             }
             if (!string.IsNullOrWhiteSpace(item.PackageId) && item.PackageId != packageId)
             {
-                Show("错误", "APK的包名与应用的包名不同！");
+                ShowMessage("错误", "APK的包名与应用的包名不同！");
                 return;
             }
             if (item.VersionNames.Contains(versionName))
             {
-                Show("错误", "该版本已存在！");
+                ShowMessage("错误", "该版本已存在！");
                 return;
             }
 
@@ -195,7 +196,7 @@ namespace zenlavio
             {
                 uploadItem.UploadState = ITEM_UPLOAD_STATE_UPLOADED;
                 if (item.Id != null && !AppController.GetInstance().AddVersion(version, item.Id))
-                    Show("错误", "无法添加版本到已发布的应用！");
+                    ShowMessage("错误", "无法添加版本到已发布的应用！");
             }, () => uploadItem.UploadState = ITEM_UPLOAD_STATE_FAILED);
         }
 
@@ -208,7 +209,7 @@ namespace zenlavio
             VersionItem version = SelectedVersion;
             if (version == null)
             {
-                Show("错误", "请先添加APK！");
+                ShowMessage("错误", "请先添加APK！");
                 return;
             }
             string[] files = ChooseFiles("OBB|*" + OBB_FILE_EXTENSION, true);
@@ -237,7 +238,7 @@ namespace zenlavio
                 ? AppController.GetInstance().AddExpansion(stored[0], item.Id, version.VersionCode)
                 : AppController.GetInstance().BatchAddExpansions(stored, item.Id, version.VersionCode);
             if (!added)
-                Show("错误", "无法添加OBB到已发布的应用！");
+                ShowMessage("错误", "无法添加OBB到已发布的应用！");
         }
 
         private void ButtonDeleteObb_Click(object sender, RoutedEventArgs e)
@@ -245,12 +246,12 @@ namespace zenlavio
             VersionItem version = SelectedVersion;
             if (version == null || listBoxUploadItems.SelectedItem is not UploadItem uploadItem || !uploadItem.FileName.EndsWith(OBB_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase))
             {
-                Show("删除OBB", "请先选择一个OBB文件！");
+                ShowMessage("删除OBB", "请先选择一个OBB文件！");
                 return;
             }
             if (appItem.Id != null && !AppController.GetInstance().DeleteExpansion(appItem.Id, version.VersionCode, uploadItem.FileName))
             {
-                Show("错误", "无法从已发布的应用删除OBB！");
+                ShowMessage("错误", "无法从已发布的应用删除OBB！");
                 return;
             }
             version.Expansions.RemoveAll(expansion => expansion.Name == uploadItem.FileName);
@@ -266,7 +267,7 @@ namespace zenlavio
                 version.IsActive = version == selected;
             appItem.ActiveVersion = selected;
             if (appItem.Id != null && !appItem.Versions.All(version => AppController.GetInstance().UpdateVersion(version, appItem.Id, version.VersionCode)))
-                Show("错误", "无法更新已发布应用的版本！");
+                ShowMessage("错误", "无法更新已发布应用的版本！");
         }
 
         /// <summary>
@@ -277,12 +278,12 @@ namespace zenlavio
             AppItem item = appItem;
             if (item.ActiveVersion == null || item.LogoUri == null || item.IconUri == null || string.IsNullOrWhiteSpace(item.Name) || string.IsNullOrWhiteSpace(item.ChineseName))
             {
-                Show("提交", "请填写名称，并上传Logo、图标和APK！");
+                ShowMessage("提交", "请填写名称，并上传Logo、图标和APK！");
                 return;
             }
             if (item.UploadItemsDictionary.Values.SelectMany(uploadItems => uploadItems).Any(uploadItem => uploadItem.UploadState != ITEM_UPLOAD_STATE_UPLOADED))
             {
-                Show("提交", "还有文件没有上传完成！");
+                ShowMessage("提交", "还有文件没有上传完成！");
                 return;
             }
 
@@ -301,20 +302,20 @@ namespace zenlavio
             if (item.Id == null)
             {
                 item.Status = status;
-                Show("错误", "提交应用失败！");
+                ShowMessage("错误", "提交应用失败！");
                 return;
             }
             SaveDraft(item);
             textBlockAppReview.Text = GetReviewText(item.Status);
-            Show("提交", "已提交应用，等待审核！");
+            ShowMessage("提交", "已提交应用，等待审核！");
         }
 
         private void ButtonUpdateAppMetaData_Click(object sender, RoutedEventArgs e)
         {
             if (appItem.Id == null)
-                Show("更新应用信息", "应用还没有提交！");
+                ShowMessage("更新应用信息", "应用还没有提交！");
             else
-                Show("更新应用信息", AppController.GetInstance().UpdateAppMetaData(appItem) ? "已更新应用信息！" : "更新应用信息失败！");
+                ShowMessage("更新应用信息", AppController.GetInstance().UpdateAppMetaData(appItem) ? "已更新应用信息！" : "更新应用信息失败！");
         }
 
         private async void ButtonAppReview_Click(object sender, RoutedEventArgs e)
@@ -370,7 +371,7 @@ namespace zenlavio
             VideoItem item = videoItem;
             if (string.IsNullOrWhiteSpace(item.Name) || item.LogoUri == null || item.VideoUploadItem?.UploadState != ITEM_UPLOAD_STATE_UPLOADED)
             {
-                Show("提交", "请填写名称，并上传Logo和视频文件！");
+                ShowMessage("提交", "请填写名称，并上传Logo和视频文件！");
                 return;
             }
 
@@ -391,11 +392,11 @@ namespace zenlavio
             if (!submitted)
             {
                 item.Status = status;
-                Show("错误", "提交视频失败！");
+                ShowMessage("错误", "提交视频失败！");
                 return;
             }
             textBlockVideoReview.Text = GetReviewText(item.Status);
-            Show("提交", "已提交视频，等待审核！");
+            ShowMessage("提交", "已提交视频，等待审核！");
         }
 
         private async void ButtonVideoReview_Click(object sender, RoutedEventArgs e)

@@ -17,14 +17,14 @@ namespace zenlavio.Controller
             else return instance;
         }
 
-        public SettingsOptions Options { get; set; } = new SettingsOptions();
+        public SettingsOptions Options { get; } = new SettingsOptions();
     }
 
     public class SettingsOptions
     {
-        public string AppDataSaveFolder { get; set; } = APP_DATA_SAVE_FOLDER_ABSOLUTE_PATH;
+        public string AppDataSaveFolder { get; } = APP_DATA_SAVE_FOLDER_ABSOLUTE_PATH;
 
-        public string VideoDataSaveFolder { get; set; } = VIDEO_DATA_SAVE_FOLDER_ABSOLUTE_PATH;
+        public string VideoDataSaveFolder { get; } = VIDEO_DATA_SAVE_FOLDER_ABSOLUTE_PATH;
 
         /// <summary>
         /// Kept in the current user's registry, off until it is turned on.

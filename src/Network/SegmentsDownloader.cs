@@ -138,7 +138,7 @@ namespace zenlavio.Network
                 {
                     segments.Clear();
                     foreach (CalculatedSegment calculated in new MinSizeSegmentCalculator().GetSegments(RemoteFileInfo.AcceptRanges ? segmentCount : 1, RemoteFileInfo))
-                        segments.Add(new Segment(segments.Count, calculated.StartPosition, calculated.EndPosition));
+                        segments.Add(new Segment(calculated.StartPosition, calculated.EndPosition));
                 }
             }
             catch (Exception)
@@ -178,9 +178,7 @@ namespace zenlavio.Network
                 return new RemoteFileInfo()
                 {
                     AcceptRanges = acceptRanges,
-                    FileSize = acceptRanges ? response.Content.Headers.ContentRange.Length.Value : response.Content.Headers.ContentLength.Value,
-                    MimeType = response.Content.Headers.ContentType?.MediaType,
-                    LastModified = response.Content.Headers.LastModified?.LocalDateTime ?? DateTime.MinValue
+                    FileSize = acceptRanges ? response.Content.Headers.ContentRange.Length.Value : response.Content.Headers.ContentLength.Value
                 };
             }
         }
@@ -224,10 +222,9 @@ namespace zenlavio.Network
                 {
                     Reconnect(segment, 0);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     segment.State = SegmentState.Error;
-                    segment.LastError = e;
                     SegmentFailed?.Invoke(this, new SegmentEventArgs(this, segment));
                     if (++retries > Globals.MAX_RETRIES)
                     {
@@ -333,7 +330,7 @@ namespace zenlavio.Network
                 Segment segment;
                 lock (longest)
                 {
-                    segment = new Segment(segments.Count, longest.CurrentPosition + half, longest.EndPosition);
+                    segment = new Segment(longest.CurrentPosition + half, longest.EndPosition);
                     longest.EndPosition = segment.StartPosition;
                 }
                 segments.Add(segment);
@@ -350,15 +347,12 @@ namespace zenlavio.Network
         private readonly Stopwatch rateWatch = Stopwatch.StartNew();
         private long windowBytes;
 
-        public Segment(int index, long startPosition, long endPosition)
+        public Segment(long startPosition, long endPosition)
         {
-            Index = index;
             StartPosition = startPosition;
             CurrentPosition = startPosition;
             EndPosition = endPosition;
         }
-
-        public int Index { get; }
 
         public long StartPosition { get; }
 
@@ -377,8 +371,6 @@ namespace zenlavio.Network
         }
 
         public SegmentState State { get; set; }
-
-        public Exception LastError { get; set; }
 
         /// <summary>
         /// Bytes per second over the current window of about a second; it falls while nothing
