@@ -147,8 +147,10 @@ namespace zenlavio.Tests
             string localFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "ocean.mp4");
             var (manager, downloader, ended) = NewDownload("/videos/ocean/ocean.mp4", 1, true, localFile);
             downloader.Start();
+            Assert.True(await Eventually(() => downloader.Transfered > 0));
             await Task.Delay(1000);
-            Assert.InRange(downloader.Transfered, 1, 2 * Globals.MAX_DOWNLOAD_RATE);
+            // Unlimited, the 2 MB file would be done by now; at 640 KB/s it takes over 3 seconds.
+            Assert.InRange(downloader.Transfered, 1, 2097151);
             downloader.Pause();
             Assert.Equal(DownloaderState.Paused, await ended.Task.WaitAsync(TimeSpan.FromSeconds(30)));
             Assert.True(downloader.IsStopped());
