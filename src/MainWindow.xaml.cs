@@ -197,7 +197,9 @@ namespace zenlavio
         {
             if (downloadManagers.TryGetValue((DownloadableItem)((FrameworkElement)sender).DataContext, out DownloadManagerBase manager) && !manager.IsDownloadCompleted())
             {
-                ((Button)sender).IsEnabled = false;
+                // The manager re-enables its button once cancelled; the rows may have been rebuilt.
+                manager.buttonCancelDownloadItem = (Button)sender;
+                manager.buttonCancelDownloadItem.IsEnabled = false;
                 manager.CancelDownload();
             }
         }
@@ -213,7 +215,7 @@ namespace zenlavio
             manager.InstallEnded = true;
             downloadManagers.Remove(item);
             if (installed != true)
-                item.InstallState = ITEM_INSTALL_STATE_UNINSTALLED;
+                item.InstallState = manager.backupInstallState;
             else if (item.InstallState == ITEM_INSTALL_STATE_INSTALLING)
                 item.InstallState = ITEM_INSTALL_STATE_INSTALLED;
         }

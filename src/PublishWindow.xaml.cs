@@ -290,16 +290,18 @@ namespace zenlavio
             string status = item.Status;
             item.Uploader = UserId;
             item.Status = ITEM_REVIEW_STATE_REVIEWING;
+            bool submitted;
             if (item.Id == null)
             {
                 string id = AppController.GetInstance().AddApp(item);
-                if (id != RESPONSE_STATUS_ERROR)
+                submitted = id != RESPONSE_STATUS_ERROR;
+                if (submitted)
                     item.Id = id;
             }
-            else if (!AppController.GetInstance().UpdateFullApp(item))
-                item.Id = null;
+            else
+                submitted = AppController.GetInstance().UpdateFullApp(item);
 
-            if (item.Id == null)
+            if (!submitted)
             {
                 item.Status = status;
                 ShowMessage("错误", "提交应用失败！");

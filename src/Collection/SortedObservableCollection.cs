@@ -95,9 +95,9 @@ namespace zenlavio.Collection
 
                 List<T> list = Items.ToList();
 
-                Items.Clear();
-
                 list.Sort((a, b) => SemVersion.CompareSortOrder(SemVersion.Parse(b as string, SemVersionStyles.OptionalMinorPatch), SemVersion.Parse(a as string, SemVersionStyles.OptionalMinorPatch)));
+
+                Items.Clear();
 
                 foreach (T instance in list)
                 {

@@ -181,17 +181,17 @@ namespace zenlavio.Controller
             }
 
             string requestBody =
-                "packageId=" + item.PackageId +
-                "&name=" + item.Name +
-                "&chineseName=" + item.ChineseName +
-                "&type=" + item.AppType +
-                "&source=" + item.Source +
-                "&logoUri=" + item.LogoUri +
-                "&iconUri=" + item.IconUri +
+                "packageId=" + Uri.EscapeDataString(item.PackageId) +
+                "&name=" + Uri.EscapeDataString(item.Name) +
+                "&chineseName=" + Uri.EscapeDataString(item.ChineseName) +
+                "&type=" + Uri.EscapeDataString(item.AppType) +
+                "&source=" + Uri.EscapeDataString(item.Source) +
+                "&logoUri=" + Uri.EscapeDataString(item.LogoUri) +
+                "&iconUri=" + Uri.EscapeDataString(item.IconUri) +
                 "&downloads=" + item.Downloads.ToString() +
-                "&status=" + item.Status +
-                "&uploader=" + item.Uploader +
-                "&versions=" + JsonConvert.SerializeObject(versions);
+                "&status=" + Uri.EscapeDataString(item.Status) +
+                "&uploader=" + Uri.EscapeDataString(item.Uploader) +
+                "&versions=" + Uri.EscapeDataString(JsonConvert.SerializeObject(versions));
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {
@@ -296,16 +296,16 @@ namespace zenlavio.Controller
             string requestEncodingType = WEB_FORM_ENCODING_TYPE_URLENCODED;
 
             string requestBody =
-                "packageId=" + item.PackageId +
-                "&name=" + item.Name +
-                "&chineseName=" + item.ChineseName +
-                "&type=" + item.AppType +
-                "&source=" + item.Source +
-                "&logoUri=" + item.LogoUri +
-                "&iconUri=" + item.IconUri +
+                "packageId=" + Uri.EscapeDataString(item.PackageId) +
+                "&name=" + Uri.EscapeDataString(item.Name) +
+                "&chineseName=" + Uri.EscapeDataString(item.ChineseName) +
+                "&type=" + Uri.EscapeDataString(item.AppType) +
+                "&source=" + Uri.EscapeDataString(item.Source) +
+                "&logoUri=" + Uri.EscapeDataString(item.LogoUri) +
+                "&iconUri=" + Uri.EscapeDataString(item.IconUri) +
                 "&downloads=" + item.Downloads.ToString() +
-                "&status=" + item.Status +
-                "&uploader=" + item.Uploader;
+                "&status=" + Uri.EscapeDataString(item.Status) +
+                "&uploader=" + Uri.EscapeDataString(item.Uploader);
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {
@@ -346,17 +346,17 @@ namespace zenlavio.Controller
             }
             
             string requestBody =
-                "packageId=" + item.PackageId.Replace("&", "%26") +
-                "&name=" + item.Name.Replace("&", "%26") +
-                "&chineseName=" + item.ChineseName.Replace("&", "%26") +
-                "&type=" + item.AppType +
-                "&source=" + item.Source +
-                "&logoUri=" + item.LogoUri.Replace("&", "%26") +
-                "&iconUri=" + item.IconUri.Replace("&", "%26") +
+                "packageId=" + Uri.EscapeDataString(item.PackageId) +
+                "&name=" + Uri.EscapeDataString(item.Name) +
+                "&chineseName=" + Uri.EscapeDataString(item.ChineseName) +
+                "&type=" + Uri.EscapeDataString(item.AppType) +
+                "&source=" + Uri.EscapeDataString(item.Source) +
+                "&logoUri=" + Uri.EscapeDataString(item.LogoUri) +
+                "&iconUri=" + Uri.EscapeDataString(item.IconUri) +
                 "&downloads=" + item.Downloads.ToString() +
-                "&status=" + item.Status +
-                "&uploader=" + item.Uploader +
-                "&versions=" + JsonConvert.SerializeObject(versions).Replace("&", "%26");
+                "&status=" + Uri.EscapeDataString(item.Status) +
+                "&uploader=" + Uri.EscapeDataString(item.Uploader) +
+                "&versions=" + Uri.EscapeDataString(JsonConvert.SerializeObject(versions));
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {
@@ -373,9 +373,9 @@ namespace zenlavio.Controller
             string requestEncodingType = WEB_FORM_ENCODING_TYPE_URLENCODED;
 
             string requestBody =
-                "compatibility=" + item.Compatibility?.ToString() +
-                "&apkSize=" + item.ApkSize +
-                "&apkUri=" + item.ApkUri +
+                "compatibility=" + Uri.EscapeDataString(item.Compatibility?.ToString() ?? string.Empty) +
+                "&apkSize=" + Uri.EscapeDataString(item.ApkSize) +
+                "&apkUri=" + Uri.EscapeDataString(item.ApkUri) +
                 "&isActive=" + item.IsActive.ToString();
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)

@@ -28,14 +28,14 @@ namespace zenlavio.Controller
             if (result != null)
             {
                 Model.Update latestVersion = JsonConvert.DeserializeObject<Model.Update>(result);
-                if (latestVersion != null && SemVersion.CompareSortOrder(SemVersion.Parse(latestVersion.VersionCode), SemVersion.Parse(version)) > 0)
+                if (latestVersion != null && SemVersion.CompareSortOrder(SemVersion.Parse(latestVersion.VersionCode, SemVersionStyles.OptionalMinorPatch), SemVersion.Parse(version, SemVersionStyles.OptionalMinorPatch)) > 0)
                 {
                     try
                     {
                         var startInfo = new ProcessStartInfo("快斯特宝箱升级.exe")
                         {
                             Arguments = "\"" + latestVersion.DownloadLink + "\"",
-                            WorkingDirectory = APP_EXECUTABLE_ABSOLUTE_DIRECTORY
+                            WorkingDirectory = APP_EXECUTABLE_DIRECTORY
                         };
                         var process = new Process { StartInfo = startInfo };
                         process.Start();

@@ -44,7 +44,7 @@ namespace zenlavio.Controller
             string requestMethod = WEB_REQUEST_METHOD_POST;
             string requestEncodingType = WEB_FORM_ENCODING_TYPE_URLENCODED;
 
-            string requestBody = "email=" + email + "&password=" + password;
+            string requestBody = "email=" + Uri.EscapeDataString(email) + "&password=" + Uri.EscapeDataString(password);
             string response = SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {
@@ -77,7 +77,7 @@ namespace zenlavio.Controller
             string requestMethod = WEB_REQUEST_METHOD_PUT;
             string requestEncodingType = WEB_FORM_ENCODING_TYPE_URLENCODED;
 
-            string requestBody = "email=" + email + "&running=" + running + "&device=" + device;
+            string requestBody = "email=" + Uri.EscapeDataString(email) + "&running=" + Uri.EscapeDataString(running) + "&device=" + Uri.EscapeDataString(device);
             string response = SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, Token);
             if (response != null)
             {
@@ -93,7 +93,7 @@ namespace zenlavio.Controller
             string requestMethod = WEB_REQUEST_METHOD_PUT;
             string requestEncodingType = WEB_FORM_ENCODING_TYPE_URLENCODED;
 
-            string requestBody = "email=" + email + "&running=" + running;
+            string requestBody = "email=" + Uri.EscapeDataString(email) + "&running=" + Uri.EscapeDataString(running);
             string response = SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, Token);
             if (response != null)
             {

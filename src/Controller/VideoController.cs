@@ -138,7 +138,7 @@ namespace zenlavio.Controller
             string method = Globals.WEB_REQUEST_METHOD_POST;
             string contentType = Globals.WEB_FORM_ENCODING_TYPE_URLENCODED;
             // Form fields are joined as plain strings; Downloads is sent as its decimal text.
-            string content = "name=" + item.Name + "&resolution=" + item.Resolution + "&codec=" + item.Codec + "&frameRate=" + item.FrameRate + "&format=" + item.Format + "&type=" + item.VideoType + "&size=" + item.Size + "&logoUri=" + item.LogoUri + "&fileUri=" + item.FileUri + "&downloads=" + item.Downloads.ToString() + "&status=" + item.Status + "&uploader=" + item.Uploader;
+            string content = "name=" + Uri.EscapeDataString(item.Name) + "&resolution=" + Uri.EscapeDataString(item.Resolution) + "&codec=" + Uri.EscapeDataString(item.Codec) + "&frameRate=" + Uri.EscapeDataString(item.FrameRate) + "&format=" + Uri.EscapeDataString(item.Format) + "&type=" + Uri.EscapeDataString(item.VideoType) + "&size=" + Uri.EscapeDataString(item.Size) + "&logoUri=" + Uri.EscapeDataString(item.LogoUri) + "&fileUri=" + Uri.EscapeDataString(item.FileUri) + "&downloads=" + item.Downloads.ToString() + "&status=" + Uri.EscapeDataString(item.Status) + "&uploader=" + Uri.EscapeDataString(item.Uploader);
             string text = WebHelper.SendRequest(apiUri, method, contentType, content, null);
             if (text != null)
             {
@@ -160,7 +160,7 @@ namespace zenlavio.Controller
             string apiUri = Globals.UPDATE_VIDEO_URI_ABSOLUTE_PATH + item.Id;
             string method = Globals.WEB_REQUEST_METHOD_PUT;
             string contentType = Globals.WEB_FORM_ENCODING_TYPE_URLENCODED;
-            string content = "name=" + item.Name + "&resolution=" + item.Resolution + "&codec=" + item.Codec + "&frameRate=" + item.FrameRate + "&type=" + item.VideoType + "&format=" + item.Format + "&size=" + item.Size + "&logoUri=" + item.LogoUri + "&fileUri=" + item.FileUri + "&downloads=" + item.Downloads.ToString() + "&status=" + item.Status + "&uploader=" + item.Uploader;
+            string content = "name=" + Uri.EscapeDataString(item.Name) + "&resolution=" + Uri.EscapeDataString(item.Resolution) + "&codec=" + Uri.EscapeDataString(item.Codec) + "&frameRate=" + Uri.EscapeDataString(item.FrameRate) + "&type=" + Uri.EscapeDataString(item.VideoType) + "&format=" + Uri.EscapeDataString(item.Format) + "&size=" + Uri.EscapeDataString(item.Size) + "&logoUri=" + Uri.EscapeDataString(item.LogoUri) + "&fileUri=" + Uri.EscapeDataString(item.FileUri) + "&downloads=" + item.Downloads.ToString() + "&status=" + Uri.EscapeDataString(item.Status) + "&uploader=" + Uri.EscapeDataString(item.Uploader);
             string response = WebHelper.SendRequest(apiUri, method, contentType, content, null);
             // The update counts as successful only when the response's Result.Ok equals 1.
             if (response != null && JsonConvert.DeserializeObject<UploadDataStructure>(response).Result.Ok.Equals(1))

@@ -22,14 +22,14 @@ namespace zenlavio.Network
         public event EventHandler Error;
 
         protected MainWindow mainWindow;
-        protected string backupInstallState;
+        protected internal string backupInstallState;
         protected string sizeLiteral;
         protected double totalBytes;
         protected double savedTotalBytesReceived;
         protected double savedLast;
         protected double lastBytesIn;
         protected SocketIO socket;
-        protected Button buttonCancelDownloadItem;
+        protected internal Button buttonCancelDownloadItem;
 
         public DownloadableItem ModelItem { get; set; }
 

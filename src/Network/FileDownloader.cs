@@ -35,7 +35,21 @@ namespace zenlavio.Network
         
         private string downloadFilePath;
 
-        private WebClient client;
+        private ResponseKeepingWebClient client;
+
+        /// <summary>
+        /// Keeps the response it reads, so that a cancel can close it: CancelAsync alone does not
+        /// stop a response that is already being read.
+        /// </summary>
+        private class ResponseKeepingWebClient : WebClient
+        {
+            public WebResponse Response { get; private set; }
+
+            protected override WebResponse GetWebResponse(WebRequest request, IAsyncResult result)
+            {
+                return Response = base.GetWebResponse(request, result);
+            }
+        }
 
         private Queue<string> downloadUris = new Queue<string>();
 
@@ -64,7 +78,7 @@ namespace zenlavio.Network
 
                 // A new client is built for each file, with the referer header set again each
                 // time.
-                client = new WebClient();
+                client = new ResponseKeepingWebClient();
                 client.Headers.Add(Constants.Globals.WEB_REQUEST_REFERER_HEADER, Constants.Globals.REFERER_URI);
 
                 client.DownloadProgressChanged += client_DownloadProgressChanged;
@@ -94,9 +108,13 @@ namespace zenlavio.Network
 
         public void CancelDownload()
         {
-            // Cancelling makes DownloadFileCompleted report Cancelled, which leads to OnCancelled.
+            // Cancelling makes DownloadFileCompleted report Cancelled, which leads to OnCancelled;
+            // closing the response ends the transfer at once.
             if (!DownloadEnded)
+            {
                 client.CancelAsync();
+                client.Response?.Close();
+            }
         }
 
         private void client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)

@@ -36,6 +36,7 @@ const videoFields = (f) => ({
   logoUri: f.logoUri, fileUri: f.fileUri, downloads: Number(f.downloads) || 0, status: f.status, uploader: f.uploader,
 });
 const stamped = (version) => ({ expansions: [], ...version, updateDate: now() });
+const touch = (id) => { findApp(id).updateDate = now(); };
 function countDownload(items, f) {
   const item = items.find((candidate) => candidate._id === f.id);
   if (!item) return { status: 'error' };
@@ -63,16 +64,18 @@ const routes = [
     apps.push(app);
     return JSON.stringify(app._id);
   }],
-  ['PUT', /^\/apps\/version\/([^/]+)$/, ([, id], f) => updated(findApp(id), (app) => app.versions.push(stamped(JSON.parse(f.version))))],
+  ['PUT', /^\/apps\/version\/([^/]+)$/, ([, id], f) => updated(findApp(id), (app) => { app.versions.push(stamped(JSON.parse(f.version))); app.updateDate = now(); })],
   ['PUT', /^\/apps\/version\/([^/]+)\/([^/]+)$/, ([, id, code], f) => updated(findVersion(id, code), (version) => {
     const isActive = f.isActive.toLowerCase() === 'true';
     if (isActive) findApp(id).versions.forEach((other) => { other.isActive = false; });
     Object.assign(version, { compatibility: f.compatibility || null, apkSize: f.apkSize, apkUri: f.apkUri, isActive, updateDate: now() });
+    touch(id);
   })],
-  ['PUT', /^\/apps\/expansion\/([^/]+)\/([^/]+)$/, ([, id, code], f) => updated(findVersion(id, code), (version) => version.expansions.push(JSON.parse(f.expansion)))],
-  ['PUT', /^\/apps\/batchexpansions\/([^/]+)\/([^/]+)$/, ([, id, code], f) => updated(findVersion(id, code), (version) => version.expansions.push(...JSON.parse(f.expansions)))],
+  ['PUT', /^\/apps\/expansion\/([^/]+)\/([^/]+)$/, ([, id, code], f) => updated(findVersion(id, code), (version) => { version.expansions.push(JSON.parse(f.expansion)); touch(id); })],
+  ['PUT', /^\/apps\/batchexpansions\/([^/]+)\/([^/]+)$/, ([, id, code], f) => updated(findVersion(id, code), (version) => { version.expansions.push(...JSON.parse(f.expansions)); touch(id); })],
   ['DELETE', /^\/apps\/expansion\/([^/]+)\/([^/]+)\/(.+)$/, ([, id, code, name]) => updated(findVersion(id, code), (version) => {
     version.expansions = version.expansions.filter((expansion) => expansion.name !== name);
+    touch(id);
   })],
   ['PUT', /^\/apps\/full\/([^/]+)$/, ([, id], f) => updated(findApp(id), (app) => Object.assign(app, appFields(f), { versions: JSON.parse(f.versions).map(stamped), updateDate: now() }))],
   ['PUT', /^\/apps\/download$/, (m, f) => countDownload(apps, f)],

@@ -51,8 +51,9 @@ namespace zenlavio.Tests
             Assert.True(versions.SortDescending());
             Assert.Equal(new[] { "2", "1.10", "1.9.1" }, versions);
 
-            versions.Add("beta");
+            versions.Add("1.0.0.5");
             Assert.False(versions.SortDescending());
+            Assert.Equal(new[] { "1.0.0.5", "2", "1.10", "1.9.1" }, versions);
         }
 
         [Fact]

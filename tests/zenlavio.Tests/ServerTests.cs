@@ -4,14 +4,17 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using zenlavio.Constants;
 using zenlavio.Controller;
 using zenlavio.Cos;
+using zenlavio.Model;
 using zenlavio.Network;
 using zenlavio.Utility;
 
@@ -48,6 +51,7 @@ namespace zenlavio.Tests
             UserController user = new UserController();
             Assert.False(user.Authenticate("tester@example.com", "wrong"));
             Assert.Equal("密码错误！", user.Message);
+            Assert.True(new UserController().Authenticate("guest@example.com", "p+ss&1"));
 
             Assert.True(user.Authenticate("tester@example.com", "secret"));
             Assert.Equal("u1", user.User.Id);
@@ -159,6 +163,41 @@ namespace zenlavio.Tests
             downloader.ResourceLocation += "0";
             downloader.Start();
             Assert.Equal(DownloaderState.EndedWithError, await ended.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        }
+
+        [Fact]
+        public async Task CancelledFileDownloadEndsAtOnceAndRemovesItsFolder()
+        {
+            // A CDN that sends the first 4 KB of a 1 MB file and then holds the connection open.
+            var cdn = new TcpListener(IPAddress.Loopback, 0);
+            cdn.Start();
+            string cdnDomain = Globals.CDN_DOMAIN_URI;
+            Globals.CDN_DOMAIN_URI = "http://127.0.0.1:" + ((IPEndPoint)cdn.LocalEndpoint).Port;
+            try
+            {
+                var manager = (FileDownloadManager)RuntimeHelpers.GetUninitializedObject(typeof(FileDownloadManager));
+                manager.ModelItem = (VideoItem)RuntimeHelpers.GetUninitializedObject(typeof(VideoItem));
+                manager.ModelItem.Id = Guid.NewGuid().ToString("N");
+                var downloader = new FileDownloader(manager, new[] { "/videos/slow/slow.mp4" });
+                var firstBytes = new TaskCompletionSource();
+                var cancelled = new TaskCompletionSource();
+                downloader.ProgressChanged += (sender, e) => { if (e.BytesReceived > 0) firstBytes.TrySetResult(); };
+                downloader.Cancelled += (sender, e) => cancelled.TrySetResult();
+                downloader.Download();
+
+                using TcpClient connection = await cdn.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(30));
+                await connection.GetStream().WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 1048576\r\n\r\n").Concat(new byte[4096]).ToArray());
+                await firstBytes.Task.WaitAsync(TimeSpan.FromSeconds(30));
+                downloader.CancelDownload();
+
+                await cancelled.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.False(Directory.Exists(downloader.DownloadFolderPath));
+            }
+            finally
+            {
+                Globals.CDN_DOMAIN_URI = cdnDomain;
+                cdn.Stop();
+            }
         }
     }
 }
