@@ -137,7 +137,7 @@ namespace zenlavio.Controller
             string apiUri = Globals.ADD_VIDEO_URI_ABSOLUTE_PATH;
             string method = Globals.WEB_REQUEST_METHOD_POST;
             string contentType = Globals.WEB_FORM_ENCODING_TYPE_URLENCODED;
-            // Form fields are joined as plain strings; Downloads is sent as its decimal text.
+            // Form fields are escaped and joined; Downloads is sent as its decimal text.
             string content = "name=" + Uri.EscapeDataString(item.Name) + "&resolution=" + Uri.EscapeDataString(item.Resolution) + "&codec=" + Uri.EscapeDataString(item.Codec) + "&frameRate=" + Uri.EscapeDataString(item.FrameRate) + "&format=" + Uri.EscapeDataString(item.Format) + "&type=" + Uri.EscapeDataString(item.VideoType) + "&size=" + Uri.EscapeDataString(item.Size) + "&logoUri=" + Uri.EscapeDataString(item.LogoUri) + "&fileUri=" + Uri.EscapeDataString(item.FileUri) + "&downloads=" + item.Downloads.ToString() + "&status=" + Uri.EscapeDataString(item.Status) + "&uploader=" + Uri.EscapeDataString(item.Uploader);
             string text = WebHelper.SendRequest(apiUri, method, contentType, content, null);
             if (text != null)
