@@ -230,7 +230,7 @@ namespace zenlavio.Controller
                 };
             }
 
-            string requestBody = "version=" + JsonConvert.SerializeObject(version);
+            string requestBody = "version=" + Uri.EscapeDataString(JsonConvert.SerializeObject(version));
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {
@@ -252,7 +252,7 @@ namespace zenlavio.Controller
                 size = item.Size,
                 uri = item.Uri
             };
-            string requestBody = "expansion=" + JsonConvert.SerializeObject(expansion);
+            string requestBody = "expansion=" + Uri.EscapeDataString(JsonConvert.SerializeObject(expansion));
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {
@@ -279,7 +279,7 @@ namespace zenlavio.Controller
                 };
             }
 
-            string requestBody = "expansions=" + JsonConvert.SerializeObject(expansions);
+            string requestBody = "expansions=" + Uri.EscapeDataString(JsonConvert.SerializeObject(expansions));
             string response = Utility.WebHelper.SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, null);
             if (response != null)
             {

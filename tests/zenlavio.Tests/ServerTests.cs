@@ -107,6 +107,22 @@ namespace zenlavio.Tests
             Assert.Equal(HttpStatusCode.Forbidden, client.GetAsync(url.Replace("ocean.mp4", "other.mp4")).Result.StatusCode);
         }
 
+        [Fact]
+        public void VersionAndObbFilesWithFormCharactersInTheirNamesReachAPublishedApp()
+        {
+            string apkUri = "/" + CosHelper.GetApkCosPath("10.0+b2", "Tom & Jerry+.apk");
+            var version = new VersionItem("10", "10.0+b2", null, "1MB", apkUri, new List<ExpansionItem>(), DateTime.UtcNow.ToString("o"), false);
+            Assert.True(AppController.GetInstance().AddVersion(version, "a2"));
+            var obbs = new List<ExpansionItem> { new ExpansionItem("a&b.obb", "1KB", "/apps/x/a&b.obb"), new ExpansionItem("c+d.obb", "2KB", "/apps/x/c+d.obb") };
+            Assert.True(AppController.GetInstance().BatchAddExpansions(obbs, "a2", "10"));
+            Assert.True(AppController.GetInstance().AddExpansion(new ExpansionItem("main.10.Tom & Jerry+.obb", "3KB", "/apps/x/main.10.Tom & Jerry+.obb"), "a2", "10"));
+
+            JToken added = JObject.Parse(WebHelper.DownloadResource(Globals.GET_APP_BY_ID_URI_ABSOLUTE_PATH + "a2", null, null))["versions"].Single(item => (string)item["versionCode"] == "10");
+            Assert.Equal(("10.0+b2", apkUri), ((string)added["versionName"], (string)added["apkUri"]));
+            Assert.Equal(new[] { "a&b.obb", "c+d.obb", "main.10.Tom & Jerry+.obb" }, added["expansions"].Select(item => (string)item["name"]));
+            Assert.Equal(new[] { "/apps/x/a&b.obb", "/apps/x/c+d.obb", "/apps/x/main.10.Tom & Jerry+.obb" }, added["expansions"].Select(item => (string)item["uri"]));
+        }
+
         /// <summary>
         /// A manager as far as its downloaders need one: the lock, the list and the limiter. Its
         /// constructor needs the main window, which does not run here.
