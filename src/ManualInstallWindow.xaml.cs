@@ -91,8 +91,12 @@ namespace zenlavio
             parent.Dispatcher.Invoke(() =>
             {
                 // The result is true if at least one file of any kind was installed, even when
-                // others failed.
-                DialogResult = installed;
+                // others failed. Checked again here, on the window's thread, in case the window
+                // closed after the task's check.
+                if (!isClosing)
+                {
+                    DialogResult = installed;
+                }
             });
         }
 
@@ -372,7 +376,7 @@ namespace zenlavio
                     {
                         await task;
                     }
-                    catch (OperationCanceledException)
+                    catch (Exception)
                     {
                     }
                     finally

@@ -30,7 +30,8 @@ namespace zenlavio.Collection
                     .Select((item, index) => (Item: item, Index: index))
                     .OrderBy(tuple => tuple.Item, SortedObservableCollection<T>.Comparer.Default)
                     .Select((tuple, index) => (OldIndex: tuple.Index, NewIndex: index))
-                    .Where(o => o.OldIndex != o.NewIndex);
+                    .Where(o => o.OldIndex != o.NewIndex)
+                    .OrderByDescending(o => System.Math.Abs(o.OldIndex - o.NewIndex));
 
                 using (IEnumerator<(int OldIndex, int NewIndex)> enumerator = outOfOrder.GetEnumerator())
                 {

@@ -46,7 +46,7 @@ namespace zenlavio.Controller
                 {
                     AppItem item = Utility.AppHelper.GetAppItem(dataItem, false, false, false);
                     if (addAppItemInUIContext != null) addAppItemInUIContext(item);
-                    else AppItems.Add(item);
+                    else lock (AppItems) AppItems.Add(item);
                 });
             }
         }

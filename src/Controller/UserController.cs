@@ -3,6 +3,7 @@ using zenlavio.Model;
 using SocketIOClient;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Timers;
 using static zenlavio.Constants.Globals;
@@ -110,7 +111,7 @@ namespace zenlavio.Controller
                 string result = Utility.WebHelper.DownloadResource(GET_TRAFFIC_URI_ABSOLUTE_PATH + userId, Token, null);
                 if (result != null)
                 {
-                    this.User.Traffic = string.IsNullOrWhiteSpace(result.Trim()) ? 0 : double.Parse(result.Trim());
+                    this.User.Traffic = string.IsNullOrWhiteSpace(result.Trim()) ? 0 : double.Parse(result.Trim(), CultureInfo.InvariantCulture);
                     return true;
                 }
             }
@@ -125,7 +126,7 @@ namespace zenlavio.Controller
                 string requestMethod = WEB_REQUEST_METHOD_PUT;
                 string requestEncodingType = WEB_FORM_ENCODING_TYPE_URLENCODED;
 
-                string requestBody = "traffic=" + traffic.ToString();
+                string requestBody = "traffic=" + traffic.ToString(CultureInfo.InvariantCulture);
                 SendRequest(requestUri, requestMethod, requestEncodingType, requestBody, Token);
             }
         }

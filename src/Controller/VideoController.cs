@@ -50,7 +50,10 @@ namespace zenlavio.Controller
                     }
                     else
                     {
-                        VideoItems.Add(videoItem);
+                        lock (VideoItems)
+                        {
+                            VideoItems.Add(videoItem);
+                        }
                     }
                 });
             }

@@ -358,6 +358,8 @@ namespace zenlavio.Network
             {
                 downloadProgressTimer.Stop();
                 averageRateTimer.Stop();
+                // The next file takes a fresh baseline.
+                transfered = 0;
 
                 // The ended downloader is the head, because only the head is ever started.
                 RemoveDownload(0);
@@ -460,8 +462,8 @@ namespace zenlavio.Network
             using (LockDownloadManager(false))
             {
                 if (downloader.State != DownloaderState.Prepared
-                    || downloader.State != DownloaderState.Ended
-                    || downloader.State != DownloaderState.Paused)
+                    && downloader.State != DownloaderState.Ended
+                    && downloader.State != DownloaderState.Paused)
                 {
                     downloader.Pause();
                 }
@@ -492,8 +494,8 @@ namespace zenlavio.Network
             using (LockDownloadManager(false))
             {
                 if (downloader.State != DownloaderState.Prepared
-                    || downloader.State != DownloaderState.Ended
-                    || downloader.State != DownloaderState.Paused)
+                    && downloader.State != DownloaderState.Ended
+                    && downloader.State != DownloaderState.Paused)
                 {
                     downloader.Pause();
                 }

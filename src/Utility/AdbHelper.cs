@@ -5,7 +5,7 @@ using System.Linq;
 namespace zenlavio.Utility {
     public class AdbHelper {
         public static bool IsApkOnDevice(string packageId) {
-            return CmdHelper.RunAdbCmd(" shell cmd package list packages " + packageId).Trim().Equals("package:" + packageId);
+            return CmdHelper.RunAdbCmd(" shell cmd package list packages " + packageId).Split('\n').Any(line => line.Trim().Equals("package:" + packageId));
         }
 
         public static string InstallApk(string file) {

@@ -46,6 +46,8 @@ namespace zenlavio.Tests
         {
             var names = new SortedObservableCollection<string> { "b", "c", "a" };
             Assert.Equal(new[] { "a", "b", "c" }, names);
+            names.Insert(0, "d");
+            Assert.Equal(new[] { "a", "b", "c", "d" }, names);
 
             var versions = new SortedObservableCollection<string> { "1.9.1", "2", "1.10" };
             Assert.True(versions.SortDescending());

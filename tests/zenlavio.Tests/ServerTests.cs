@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -62,9 +63,18 @@ namespace zenlavio.Tests
             Assert.True(await Eventually(() => me()["lastKeepRunning"] != null));
             Assert.True((bool)me()["running"]);
 
-            user.UpdateTraffic(user.User.Id, 12345);
-            Assert.True(user.GetTraffic(user.User.Id));
-            Assert.Equal(12345, user.User.Traffic);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                user.UpdateTraffic(user.User.Id, 12345.5);
+                Assert.True(user.GetTraffic(user.User.Id));
+                Assert.Equal(12345.5, user.User.Traffic);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             user.StopKeepRunningTimer();
             user.StopRunning();
@@ -108,16 +118,26 @@ namespace zenlavio.Tests
         }
 
         [Fact]
-        public void VersionAndObbFilesWithFormCharactersInTheirNamesReachAPublishedApp()
+        public void AnAppAndItsVersionAndObbFilesWithFormCharactersInTheirNamesArePublished()
         {
+            // The constructor takes images, which do not load here.
+            var app = (AppItem)RuntimeHelpers.GetUninitializedObject(typeof(AppItem));
+            (app.PackageId, app.Name, app.ChineseName, app.AppType, app.Source) = ("com.example.tomjerry", "Tom & Jerry+", "猫和老鼠", "game", "free");
+            (app.LogoUri, app.IconUri, app.Status, app.Uploader, app.Versions) = ("/apps/x/logo.jpg?a=1&b=2", "/apps/x/icon.png", "reviewing", "u1", new List<VersionItem>());
+            app.Id = AppController.GetInstance().AddApp(app);
+            app.ChineseName = "猫 & 鼠+";
+            Assert.True(AppController.GetInstance().UpdateAppMetaData(app));
+
             string apkUri = "/" + CosHelper.GetApkCosPath("10.0+b2", "Tom & Jerry+.apk");
             var version = new VersionItem("10", "10.0+b2", null, "1MB", apkUri, new List<ExpansionItem>(), DateTime.UtcNow.ToString("o"), false);
-            Assert.True(AppController.GetInstance().AddVersion(version, "a2"));
+            Assert.True(AppController.GetInstance().AddVersion(version, app.Id));
             var obbs = new List<ExpansionItem> { new ExpansionItem("a&b.obb", "1KB", "/apps/x/a&b.obb"), new ExpansionItem("c+d.obb", "2KB", "/apps/x/c+d.obb") };
-            Assert.True(AppController.GetInstance().BatchAddExpansions(obbs, "a2", "10"));
-            Assert.True(AppController.GetInstance().AddExpansion(new ExpansionItem("main.10.Tom & Jerry+.obb", "3KB", "/apps/x/main.10.Tom & Jerry+.obb"), "a2", "10"));
+            Assert.True(AppController.GetInstance().BatchAddExpansions(obbs, app.Id, "10"));
+            Assert.True(AppController.GetInstance().AddExpansion(new ExpansionItem("main.10.Tom & Jerry+.obb", "3KB", "/apps/x/main.10.Tom & Jerry+.obb"), app.Id, "10"));
 
-            JToken added = JObject.Parse(WebHelper.DownloadResource(Globals.GET_APP_BY_ID_URI_ABSOLUTE_PATH + "a2", null, null))["versions"].Single(item => (string)item["versionCode"] == "10");
+            JObject published = JObject.Parse(WebHelper.DownloadResource(Globals.GET_APP_BY_ID_URI_ABSOLUTE_PATH + app.Id, null, null));
+            Assert.Equal(("Tom & Jerry+", "猫 & 鼠+", "/apps/x/logo.jpg?a=1&b=2"), ((string)published["name"], (string)published["chineseName"], (string)published["logoUri"]));
+            JToken added = published["versions"].Single(item => (string)item["versionCode"] == "10");
             Assert.Equal(("10.0+b2", apkUri), ((string)added["versionName"], (string)added["apkUri"]));
             Assert.Equal(new[] { "a&b.obb", "c+d.obb", "main.10.Tom & Jerry+.obb" }, added["expansions"].Select(item => (string)item["name"]));
             Assert.Equal(new[] { "/apps/x/a&b.obb", "/apps/x/c+d.obb", "/apps/x/main.10.Tom & Jerry+.obb" }, added["expansions"].Select(item => (string)item["uri"]));
