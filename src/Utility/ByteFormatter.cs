@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using static zenlavio.Constants.Globals;
@@ -30,19 +31,19 @@ namespace zenlavio.Utility {
             Regex b = new Regex("^[0-9]{1,4}B$");
 
             if (b.Match(sizeWithUnit).Success) {
-                return double.Parse(sizeWithUnit.Substring(0, sizeWithUnit.Length - 1));
+                return double.Parse(sizeWithUnit.Substring(0, sizeWithUnit.Length - 1), CultureInfo.InvariantCulture);
             }
 
             string actualSize = sizeWithUnit.Substring(0, sizeWithUnit.Length - 2);
 
             if (sizeWithUnit.EndsWith(KILO_BYTES_UNIT)) {
-                return double.Parse(actualSize) * BYTES_IN_KB;
+                return double.Parse(actualSize, CultureInfo.InvariantCulture) * BYTES_IN_KB;
             } else if (sizeWithUnit.EndsWith(MEGA_BYTES_UNIT)) {
-                return double.Parse(actualSize) * BYTES_IN_MB;
+                return double.Parse(actualSize, CultureInfo.InvariantCulture) * BYTES_IN_MB;
             } else if (sizeWithUnit.EndsWith(GIGA_BYTES_UNIT)) {
-                return double.Parse(actualSize) * BYTES_IN_GB;
+                return double.Parse(actualSize, CultureInfo.InvariantCulture) * BYTES_IN_GB;
             } else if (sizeWithUnit.EndsWith(TERA_BYTES_UNIT)) {
-                return double.Parse(actualSize) * BYTES_IN_TB;
+                return double.Parse(actualSize, CultureInfo.InvariantCulture) * BYTES_IN_TB;
             } else {
                 MessageBox.Show("不支持该数据单位！");
                 return 0;
@@ -65,7 +66,7 @@ namespace zenlavio.Utility {
 
         public static string GetFriendlySize(double size) {
             var (s, u) = GetFriendlyFormat(size);
-            return string.Concat(s, u);
+            return string.Concat(s.ToString(CultureInfo.InvariantCulture), u);
         }
     }
 }

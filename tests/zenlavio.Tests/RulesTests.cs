@@ -28,6 +28,9 @@ namespace zenlavio.Tests
         [Fact]
         public void ByteFormatterChangesUnitAtEach1024()
         {
+            // A published size is read back in invariant culture, whatever the publisher's culture.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal("1.5MB", ByteFormatter.GetFriendlySize(1.5 * 1024 * 1024));
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Assert.Equal((1023d, "B"), ByteFormatter.GetFriendlyFormat(1023));
             Assert.Equal((1d, "KB"), ByteFormatter.GetFriendlyFormat(1024));
