@@ -51,10 +51,10 @@ namespace zenlavio.Controller
                 {
                     // Truncated, not rounded: 2047 of 2048 bytes gives 99.95, shown as 99, so 100
                     // appears only when completed equals total.
-                    double num = (double)completed * 100.0 / (double)total;
-                    item.UploadProgress = int.Parse(Math.Truncate(num).ToString());
-                    var valueTuple = ByteFormatter.GetFriendlyFormat(completed);
-                    item.UploadedSize = valueTuple.Item1 + valueTuple.Item2;
+                    double percentage = completed * 100.0 / total;
+                    item.UploadProgress = int.Parse(Math.Truncate(percentage).ToString());
+                    var formatCompleted = ByteFormatter.GetFriendlyFormat(completed);
+                    item.UploadedSize = formatCompleted.Item1 + formatCompleted.Item2;
                 });
             });
             UploadAppFileTaskDictionary.Add(item.CosPath, uploadTask);
@@ -83,10 +83,10 @@ namespace zenlavio.Controller
             // upload runs the task set here.
             CosManager.GetInstance().SetUploadVideoTask("raltetia", item.CosPath, file, delegate (long completed, long total)
             {
-                double num = (double)completed * 100.0 / (double)total;
-                item.UploadProgress = int.Parse(Math.Truncate(num).ToString());
-                var valueTuple = ByteFormatter.GetFriendlyFormat(completed);
-                item.UploadedSize = valueTuple.Item1 + valueTuple.Item2;
+                double percentage = completed * 100.0 / total;
+                item.UploadProgress = int.Parse(Math.Truncate(percentage).ToString());
+                var formatCompleted = ByteFormatter.GetFriendlyFormat(completed);
+                item.UploadedSize = formatCompleted.Item1 + formatCompleted.Item2;
             });
             await CosManager.GetInstance().AdvancedUploadAsync(CosManager.GetInstance().UploadVideoTask, delegate
             {
@@ -146,8 +146,8 @@ namespace zenlavio.Controller
             {
                 Application.Current.Dispatcher.Invoke(delegate
                 {
-                    double num = (double)completed * 100.0 / (double)total;
-                    progressBar.Value = int.Parse(Math.Truncate(num).ToString());
+                    double percentage = completed * 100.0 / total;
+                    progressBar.Value = int.Parse(Math.Truncate(percentage).ToString());
                 });
             }), delegate
             {

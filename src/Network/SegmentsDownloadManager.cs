@@ -535,7 +535,7 @@ namespace zenlavio.Network
             savedLast = downloaders[0].RemoteFileInfo.FileSize;
 
             double totalSegmentBytesTransfered = downloaders[0].Transfered + savedTotalBytesReceived;
-            percentage = (double)totalSegmentBytesTransfered / (double)totalBytes * 100;
+            percentage = totalSegmentBytesTransfered / totalBytes * 100;
 
             var formatBytesIn = ByteFormatter.GetFriendlyFormat(totalSegmentBytesTransfered);
 
