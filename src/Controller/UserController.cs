@@ -54,7 +54,7 @@ namespace zenlavio.Controller
                 {
                     Status = responseResult.Status;
                     Message = responseResult.Message;
-                    if (Status.Equals("success"))
+                    if (Status.Equals(RESPONSE_STATUS_SUCCESS))
                     {
                         Token = responseResult.Token;
                         User = new UserItem()
@@ -83,7 +83,7 @@ namespace zenlavio.Controller
             if (response != null)
             {
                 UserItem.ResponseDataStructure responseResult = JsonConvert.DeserializeObject<UserItem.ResponseDataStructure>(response);
-                if (responseResult != null && responseResult.Status.Equals("success")) return true;
+                if (responseResult != null && responseResult.Status.Equals(RESPONSE_STATUS_SUCCESS)) return true;
             }
             return false;
         }
@@ -99,7 +99,7 @@ namespace zenlavio.Controller
             if (response != null)
             {
                 UserItem.ResponseDataStructure responseResult = JsonConvert.DeserializeObject<UserItem.ResponseDataStructure>(response);
-                if (responseResult != null && responseResult.Status.Equals("success")) return true;
+                if (responseResult != null && responseResult.Status.Equals(RESPONSE_STATUS_SUCCESS)) return true;
             }
             return false;
         }

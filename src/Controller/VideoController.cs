@@ -81,11 +81,11 @@ namespace zenlavio.Controller
                 }
                 return;
             }
-            foreach (VideoItem videoItem2 in VideoItems)
+            foreach (VideoItem videoItem in VideoItems)
             {
-                if (videoItem2.VideoType.ToLower().Contains(type))
+                if (videoItem.VideoType.ToLower().Contains(type))
                 {
-                    FilterItems.Add(videoItem2);
+                    FilterItems.Add(videoItem);
                 }
             }
         }
@@ -142,14 +142,14 @@ namespace zenlavio.Controller
             string contentType = Globals.WEB_FORM_ENCODING_TYPE_URLENCODED;
             // Form fields are escaped and joined; Downloads is sent as its decimal text.
             string content = "name=" + Uri.EscapeDataString(item.Name) + "&resolution=" + Uri.EscapeDataString(item.Resolution) + "&codec=" + Uri.EscapeDataString(item.Codec) + "&frameRate=" + Uri.EscapeDataString(item.FrameRate) + "&format=" + Uri.EscapeDataString(item.Format) + "&type=" + Uri.EscapeDataString(item.VideoType) + "&size=" + Uri.EscapeDataString(item.Size) + "&logoUri=" + Uri.EscapeDataString(item.LogoUri) + "&fileUri=" + Uri.EscapeDataString(item.FileUri) + "&downloads=" + item.Downloads.ToString() + "&status=" + Uri.EscapeDataString(item.Status) + "&uploader=" + Uri.EscapeDataString(item.Uploader);
-            string text = WebHelper.SendRequest(apiUri, method, contentType, content, null);
-            if (text != null)
+            string response = WebHelper.SendRequest(apiUri, method, contentType, content, null);
+            if (response != null)
             {
-                if (!text.Equals(Globals.RESPONSE_STATUS_ERROR))
+                if (!response.Equals(Globals.RESPONSE_STATUS_ERROR))
                 {
                     // A success body is a JSON string literal: its double quotes are stripped to
                     // leave the new id.
-                    return text.Replace("\"", string.Empty);
+                    return response.Replace("\"", string.Empty);
                 }
                 // Both a failed request and an error body return RESPONSE_STATUS_ERROR, so callers
                 // need only this one check.
