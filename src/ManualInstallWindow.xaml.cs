@@ -46,8 +46,8 @@ namespace zenlavio
                 ct.ThrowIfCancellationRequested();
                 foreach (var path in paths)
                 {
-                    var isDirectry = IsDirectory(path);
-                    if (isDirectry == null)
+                    var isDirectory = IsDirectory(path);
+                    if (isDirectory == null)
                     {
                         // Each failure message stays on screen for 2 seconds before the next path
                         // is tried. A missing path does not stop the remaining paths.
@@ -55,7 +55,7 @@ namespace zenlavio
                         await Task.Delay(2000);
                         continue;
                     }
-                    if (isDirectry.Value)
+                    if (isDirectory.Value)
                     {
                         var directoryInfo = new DirectoryInfo(path);
                         var fileInfos = directoryInfo.EnumerateFiles("*", SearchOption.AllDirectories);
@@ -144,7 +144,7 @@ namespace zenlavio
 
         private async Task InstallAppAsync(string path)
         {
-            //Insall apk
+            //Install apk
             if (Path.GetExtension(path).Equals(Globals.APK_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase))
             {
                 DisplayMessage($"正在安装{Path.GetFileName(path)}", true);
@@ -286,15 +286,15 @@ namespace zenlavio
                 // prefix plus the version number is stripped, and the rest is taken as the package
                 // folder. For "main.123.com.x.y" the folder becomes "com.x.y".
                 var regex = new Regex(@"^[a-zA-Z0-9]+\.[0-9]+\.");
-                var filenamew = Path.GetFileNameWithoutExtension(path);
-                var match = regex.Match(filenamew);
+                var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
+                var match = regex.Match(fileNameWithoutExtension);
                 if (match.Success)
                 {
-                    var text = match.Value;
-                    var folderName = filenamew.Substring(text.Length);
+                    var prefix = match.Value;
+                    var folderName = fileNameWithoutExtension.Substring(prefix.Length);
                     // Any name containing this package id is sent to that package's folder,
                     // whatever else the name contains.
-                    if (folderName.ToLower().Contains(Globals.ONWARD_PACKAGE_ID)) //Specila check for sideloader
+                    if (folderName.ToLower().Contains(Globals.ONWARD_PACKAGE_ID)) //Special check for sideloader
                     {
                         folderName = Globals.ONWARD_PACKAGE_ID;
                     }
@@ -310,8 +310,8 @@ namespace zenlavio
                     // package id. It must look like a dotted Java package name, such as "com.x.y",
                     // with each part starting with a letter.
                     var packageName = new DirectoryInfo(Path.GetDirectoryName(path)).Name;
-                    var regex1 = new Regex(@"^([A-Za-z]{1}[A-Za-z\d_]*\.)+[A-Za-z][A-Za-z\d_]*$");
-                    if (regex1.Match(packageName).Success)
+                    var packageNameRegex = new Regex(@"^([A-Za-z]{1}[A-Za-z\d_]*\.)+[A-Za-z][A-Za-z\d_]*$");
+                    if (packageNameRegex.Match(packageName).Success)
                     {
                         DisplayMessage($"正在安装{filename}", true);
                         AdbHelper.InstallObb(path, packageName, filename);
