@@ -49,8 +49,8 @@ namespace zenlavio.Utility {
             BitmapSource iconImage = data.iconUri != null ? ImageHelper.GetImage(data.iconUri, imageFolderName, Globals.DEFAULT_ICON_WITH_JPG_EXTENTION_NAME, true, true, true) : null;
 
             List<VersionItem> versions = new List<VersionItem>();
-            SortedObservableCollection<string> VersionNames = new SortedObservableCollection<string>();
-            Dictionary<string, List<UploadItem>> UploadItemsDictionary = new Dictionary<string, List<UploadItem>>();
+            SortedObservableCollection<string> versionNames = new SortedObservableCollection<string>();
+            Dictionary<string, List<UploadItem>> uploadItemsDictionary = new Dictionary<string, List<UploadItem>>();
             foreach (var version in data.versions) {
                 List<ExpansionItem> expansions = new List<ExpansionItem>();
                 foreach (var expansion in version.expansions) {
@@ -60,13 +60,13 @@ namespace zenlavio.Utility {
                 VersionItem versionItem = new VersionItem(version.versionCode, version.versionName, version.compatibility, version.apkSize, version.apkUri, expansions, version.updateDate, version.isActive);
                 versions.Add(versionItem);
 
-                VersionNames.Add(version.versionName);
+                versionNames.Add(version.versionName);
                 List<UploadItem> uploadItems = new List<UploadItem>();
                 for (int i = 0; i < data.UploadDataDictionary[version.versionName].Count; i++) {
                     var uploadEntry = data.UploadDataDictionary[version.versionName][i];
                     uploadItems.Add(new UploadItem(uploadEntry.FileName, uploadEntry.FileSize, uploadEntry.CosPath, uploadEntry.UploadProgress, uploadEntry.UploadedSize, uploadEntry.UploadState, true));
                 }
-                UploadItemsDictionary.Add(version.versionName, uploadItems);
+                uploadItemsDictionary.Add(version.versionName, uploadItems);
             }
 
             VersionItem activeVersionItem = versions.FirstOrDefault((versionItem) => {
@@ -74,7 +74,7 @@ namespace zenlavio.Utility {
             });
 
 
-            return new AppItem(data._id, data.packageId, data.name, data.chineseName, data.type, data.source, data.downloads, data.logoUri, logoImage, data.iconUri, iconImage, data.status, data.uploader, data.updateDate, data.creationDate, activeVersionItem, versions, VersionNames, UploadItemsDictionary);
+            return new AppItem(data._id, data.packageId, data.name, data.chineseName, data.type, data.source, data.downloads, data.logoUri, logoImage, data.iconUri, iconImage, data.status, data.uploader, data.updateDate, data.creationDate, activeVersionItem, versions, versionNames, uploadItemsDictionary);
         }
 
         public static LocalAppDataStructure GetLocalAppData(AppItem item) {
