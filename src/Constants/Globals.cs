@@ -114,14 +114,14 @@ namespace zenlavio.Constants
         /// <summary>
         /// The leading slash is harmless because Url.Combine collapses the separator.
         /// </summary>
-        public static string INCREMENT_APP_DOWNLOAD__RELATIVE_PATH = "/apps/download";
+        public static string INCREMENT_APP_DOWNLOAD_RELATIVE_PATH = "/apps/download";
 
-        public static string INCREMENT_APP_DOWNLOAD_ABSOLUTE_PATH = Flurl.Url.Combine(Globals.API_SERVER_URI, Globals.INCREMENT_APP_DOWNLOAD__RELATIVE_PATH);
+        public static string INCREMENT_APP_DOWNLOAD_ABSOLUTE_PATH = Flurl.Url.Combine(Globals.API_SERVER_URI, Globals.INCREMENT_APP_DOWNLOAD_RELATIVE_PATH);
 
 
-        public static string INCREMENT_VIDEO_DOWNLOAD__RELATIVE_PATH = "/videos/download";
+        public static string INCREMENT_VIDEO_DOWNLOAD_RELATIVE_PATH = "/videos/download";
 
-        public static string INCREMENT_VIDEO_DOWNLOAD_ABSOLUTE_PATH = Flurl.Url.Combine(Globals.API_SERVER_URI, Globals.INCREMENT_VIDEO_DOWNLOAD__RELATIVE_PATH);
+        public static string INCREMENT_VIDEO_DOWNLOAD_ABSOLUTE_PATH = Flurl.Url.Combine(Globals.API_SERVER_URI, Globals.INCREMENT_VIDEO_DOWNLOAD_RELATIVE_PATH);
         
         
         /// <summary>

@@ -52,8 +52,8 @@ namespace zenlavio.Network
         /// Calculates the start and end position for each segment from <c>0</c> to <paramref name="segmentCount"/>.
         /// </summary>
         /// <param name="segmentCount">The number of segments to get</param>
-        /// <param name="fileSize">Information about the file you want segments from.</param>
+        /// <param name="remoteFileInfo">Information about the file you want segments from.</param>
         /// <returns>An array of <see cref="CalculatedSegment"/>s.</returns>
-        CalculatedSegment[] GetSegments(int segmentCount, RemoteFileInfo fileSize);
+        CalculatedSegment[] GetSegments(int segmentCount, RemoteFileInfo remoteFileInfo);
     }
 }

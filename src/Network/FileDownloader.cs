@@ -87,8 +87,8 @@ namespace zenlavio.Network
                 uri = downloadUris.Dequeue();
                 downloadFilePath = System.IO.Path.Combine(downloadFolderPath, UrlHelper.GetFileName(uri));
 
-                var uri2 = UrlHelper.GetAuthenticationUrl(uri, true);
-                if (uri2 == null)
+                var authenticatedUri = UrlHelper.GetAuthenticationUrl(uri, true);
+                if (authenticatedUri == null)
                 {
                     // Clearing the queue stops any further files once authentication fails.
                     downloadUris.Clear();
@@ -97,7 +97,7 @@ namespace zenlavio.Network
                     return;
                 }
 
-                client.DownloadFileAsync(new Uri(uri2), downloadFilePath);
+                client.DownloadFileAsync(new Uri(authenticatedUri), downloadFilePath);
             }
             else
             {

@@ -261,11 +261,11 @@ namespace zenlavio.Network
         {
             if (IsModelItemApp())
             {
-                var randomFileDownloadUri = (ModelItem as AppItem).ActiveVersion.ApkUri;
+                var fileDownloadUri = (ModelItem as AppItem).ActiveVersion.ApkUri;
                 
                 Add(
-                    randomFileDownloadUri,
-                    System.IO.Path.Combine(downloadFolderPath, UrlHelper.GetFileName(randomFileDownloadUri)),
+                    fileDownloadUri,
+                    System.IO.Path.Combine(downloadFolderPath, UrlHelper.GetFileName(fileDownloadUri)),
                     hasMultipart ? Globals.DOWNLOAD_THREAD_NUMS : 1,
                     false
                 );
@@ -282,11 +282,11 @@ namespace zenlavio.Network
             }
             else
             {
-                var randomFileDownloadUri = (ModelItem as VideoItem).FileUri;
+                var fileDownloadUri = (ModelItem as VideoItem).FileUri;
 
                 Add(
-                    randomFileDownloadUri,
-                    System.IO.Path.Combine(downloadFolderPath, UrlHelper.GetFileName(randomFileDownloadUri)),
+                    fileDownloadUri,
+                    System.IO.Path.Combine(downloadFolderPath, UrlHelper.GetFileName(fileDownloadUri)),
                     hasMultipart ? Globals.DOWNLOAD_THREAD_NUMS : 1,
                     false
                 );
