@@ -42,9 +42,9 @@ namespace zenlavio.Network
             {
                 this.mainWindow = mainWindow;
 
-                var vtype = mainWindow.listBoxApps.ItemContainerGenerator.ItemFromContainer(viewItem);
-                if (vtype is AppItem)
-                    ModelItem = (AppItem)vtype;
+                var listItem = mainWindow.listBoxApps.ItemContainerGenerator.ItemFromContainer(viewItem);
+                if (listItem is AppItem)
+                    ModelItem = (AppItem)listItem;
                 else
                     ModelItem = (VideoItem)mainWindow.listBoxVideos.ItemContainerGenerator.ItemFromContainer(viewItem);
 

@@ -90,8 +90,8 @@ namespace zenlavio.Network
             {
                 this.mainWindow = mainWindow;
 
-                var vtype = mainWindow.listBoxApps.ItemContainerGenerator.ItemFromContainer(viewItem);
-                if (vtype != null && vtype is AppItem)
+                var listItem = mainWindow.listBoxApps.ItemContainerGenerator.ItemFromContainer(viewItem);
+                if (listItem != null && listItem is AppItem)
                     ModelItem = (AppItem)mainWindow.listBoxApps.ItemContainerGenerator.ItemFromContainer(viewItem);
                 else
                     ModelItem = (VideoItem)mainWindow.listBoxVideos.ItemContainerGenerator.ItemFromContainer(viewItem);
