@@ -11,7 +11,7 @@ namespace zenlavio.Collection
     {
         private class Comparer : IComparer<T>
         {
-            public static readonly SortedObservableCollection<T>.Comparer Default = new Comparer();
+            public static readonly Comparer Default = new Comparer();
 
             public int Compare(T x, T y)
             {
@@ -28,7 +28,7 @@ namespace zenlavio.Collection
             {
                 IEnumerable<(int OldIndex, int NewIndex)> outOfOrder = this
                     .Select((item, index) => (Item: item, Index: index))
-                    .OrderBy(tuple => tuple.Item, SortedObservableCollection<T>.Comparer.Default)
+                    .OrderBy(tuple => tuple.Item, Comparer.Default)
                     .Select((tuple, index) => (OldIndex: tuple.Index, NewIndex: index))
                     .Where(o => o.OldIndex != o.NewIndex)
                     .OrderByDescending(o => System.Math.Abs(o.OldIndex - o.NewIndex));
